@@ -17,8 +17,8 @@ namespace BrideTia.WP7.Toolkit.Persist
         public Type InterfaceType { get; set; }
 
         /// <summary>
-        /// After a JSON round trip this holds raw JSON rather than typed objects, so loaders
-        /// re-parse Obj.ToString() into TModel instances.
+        /// After a JSON round trip this holds raw JSON rather than typed objects, so the file load
+        /// and Initialize re-parse Obj.ToString() into TModel instances.
         /// </summary>
         [JsonProperty(Order = 3, PropertyName = "Obj")]
         public object Obj { get; set; }

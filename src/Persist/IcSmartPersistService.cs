@@ -61,9 +61,10 @@ namespace BrideTia.WP7.Toolkit.Persist
                 using (var isf = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     string path = GetPath<TInterface>(fileName);
-                    // GetPath creates an empty file when none exists, so once any path is built
-                    // this check is true even when nothing was saved.
-                    isPersisted = isf.FileExists(path);
+                    // GetPath creates an empty file when none exists, so only a file with content
+                    // counts as saved.
+                    using (var isfs = new IsolatedStorageFileStream(path, FileMode.Open, FileAccess.Read, isf))
+                        isPersisted = isfs.Length > 0;
                 }
             }
 
@@ -377,7 +378,7 @@ namespace BrideTia.WP7.Toolkit.Persist
                 // Set new parent folder and path
                 var relative = Path.Combine(classFolder, path);
                 if (!isf.FileExists(relative))
-                    isf.CreateFile(relative); // always create a file first if does not exist
+                    isf.CreateFile(relative).Dispose(); // always create a file first if does not exist
 
                 return relative;
             }
@@ -589,7 +590,7 @@ namespace BrideTia.WP7.Toolkit.Persist
                     var directories = isf.GetDirectoryNames(Settings.AppStatePrefix + "*").ToList();
                     foreach (var directory in directories)
                     {
-                        string fullPath = string.Format("{0}\\*.*", directory);
+                        string fullPath = Path.Combine(directory, "*.*");
                         var files = isf.GetFileNames(fullPath).ToList();
                         foreach (var file in files)
                         {
@@ -602,6 +603,9 @@ namespace BrideTia.WP7.Toolkit.Persist
                                 if (!string.IsNullOrWhiteSpace(content))
                                 {
                                     var cacheModel = IcJsonSerializer.Deserialize<IcSmartPersistCacheModel>(content);
+                                    // Obj holds raw JSON; it is parsed once into the typed list.
+                                    var deserializeList = typeof(IcJsonSerializer).GetMethod("DeserializeList").MakeGenericMethod(cacheModel.ClassType, cacheModel.InterfaceType);
+                                    cacheModel.Obj = deserializeList.Invoke(null, new object[] { cacheModel.Obj.ToString() });
 
                                     // Add throws on a repeated interface name, for example two
                                     // files in one class folder, and that sends the scan into the
