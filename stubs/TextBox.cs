@@ -40,10 +40,9 @@ namespace System.Windows.Controls
             }
         }
 
-        public BindingExpression SetBinding(DependencyProperty property, Binding binding)
+        public void SetBinding(DependencyProperty property, Binding binding)
         {
             _textBinding = new BindingExpression(this, binding);
-            return _textBinding;
         }
 
         public BindingExpression GetBindingExpression(DependencyProperty property)
