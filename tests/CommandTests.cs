@@ -18,6 +18,11 @@ namespace BrideTia.WP7.Toolkit.Tests
             Assert.True(command.CanExecute("go"));
             Assert.False(command.CanExecute(1));
             Assert.True(new RelayCommand(p => { }).CanExecute(null));
+
+            bool raised = false;
+            command.CanExecuteChanged += (s, e) => raised = true;
+            command.RaiseCanExecuteChanged();
+            Assert.True(raised);
         }
 
         [Fact]

@@ -96,7 +96,9 @@ namespace BrideTia.WP7.Toolkit.Tests
             Assert.True(_service.PersistObject<Note, INote>("notes"));
 
             _service = Restart();
+            Assert.False(_service.PersistObject<Note, INote>("notes"));
             Assert.True(_service.IsObjectPersisted<INote>("notes"));
+            Assert.True(_service.DeleteObject<Note, INote>(NewNote("other"), "notes"));
             Assert.Equal(new[] { "kept" }, LoadTexts());
 
             _service.DeleteObjectList<INote>("notes");
@@ -119,6 +121,19 @@ namespace BrideTia.WP7.Toolkit.Tests
 
             Assert.True(_service.DeleteObject<Note, INote>(notes[0], "notes"));
             Assert.Empty(LoadTexts());
+        }
+
+        [Fact]
+        public void InitializeKeepsTheNewestOfTwoFilesForOneInterface()
+        {
+            _service.AddObject<Note, INote>(NewNote("old"), "notes");
+            _service.PersistObject<Note, INote>("notes");
+            _service.AddObject<Note, INote>(NewNote("new"), "other");
+            _service.PersistObject<Note, INote>("other");
+
+            _service = Restart();
+            _service.Initialize();
+            Assert.Equal(new[] { "new", "old" }, _service.LoadObjectList<Note, INote>("other").Select(n => n.Text));
         }
     }
 }

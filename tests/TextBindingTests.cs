@@ -29,6 +29,10 @@ namespace BrideTia.WP7.Toolkit.Tests
             behavior.Detach();
             box.Text = "Ann";
             Assert.Equal("An", person.Name);
+
+            var unbound = new TextBox();
+            new UpdateTextBindingOnTextChanged().Attach(unbound);
+            unbound.Text = "typed";
         }
     }
 }

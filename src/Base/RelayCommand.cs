@@ -29,10 +29,17 @@ namespace BrideTia.WP7.Toolkit.Base
         }
 
         /// <summary>
-        /// This event is never raised here, so bound controls do not re-query CanExecute when
+        /// Raised by RaiseCanExecuteChanged, so bound controls re-query CanExecute when
         /// conditions change.
         /// </summary>
         public event EventHandler CanExecuteChanged;
+
+        public void RaiseCanExecuteChanged()
+        {
+            var handler = CanExecuteChanged;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
+        }
 
         public void Execute(object parameter)
         {

@@ -45,8 +45,9 @@ namespace BrideTia.WP7.Toolkit.Interactivity
 
         private void OnTextChanged(object sender, EventArgs args)
         {
-            // Throws when no binding existed at attach time, since _expression is then null.
-            this._expression.UpdateSource();
+            // Does nothing when no binding existed at attach time, since _expression is then null.
+            if (this._expression != null)
+                this._expression.UpdateSource();
         }
 
         #endregion

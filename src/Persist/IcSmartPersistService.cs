@@ -164,9 +164,9 @@ namespace BrideTia.WP7.Toolkit.Persist
             try
             {
                 bool deleted = false;
-                // Loads with cacheOnly true, so a list never loaded into memory or app state gives
-                // an empty list and the delete stores that empty list.
-                var objList = LoadObjectList<TModel, TInterface>(fileName, true);
+                // Loads from storage too, so a list not yet loaded into memory or app state keeps
+                // its saved items.
+                var objList = LoadObjectList<TModel, TInterface>(fileName, false);
                 // Remove uses the object's equality, so unless the model overrides Equals only the
                 // same instance as the loaded one is removed.
                 objList.Remove(obj);
@@ -523,8 +523,7 @@ namespace BrideTia.WP7.Toolkit.Persist
             where TModel : TInterface, new()
             where TInterface : IIcBase
         {
-            // When nothing is cached an empty model is returned, so persisting writes an envelope
-            // with null types and Obj.
+            // When nothing is cached an empty model is returned.
             var cacheModel = new IcSmartPersistCacheModel();
             string className = typeof(TInterface).Name;
 
@@ -544,6 +543,9 @@ namespace BrideTia.WP7.Toolkit.Persist
             try
             {
                 IsSaving = true;
+                // Nothing cached means nothing to write; the file keeps what it holds.
+                if (!IsObjectCached<TInterface>())
+                    return false;
                 string path = GetPath<TInterface>(fileName);
                 var cacheModel = GetCacheObject<TModel, TInterface>();
 
@@ -607,10 +609,11 @@ namespace BrideTia.WP7.Toolkit.Persist
                                     var deserializeList = typeof(IcJsonSerializer).GetMethod("DeserializeList").MakeGenericMethod(cacheModel.ClassType, cacheModel.InterfaceType);
                                     cacheModel.Obj = deserializeList.Invoke(null, new object[] { cacheModel.Obj.ToString() });
 
-                                    // Add throws on a repeated interface name, for example two
-                                    // files in one class folder, and that sends the scan into the
-                                    // retry path.
-                                    dict.Add(cacheModel.InterfaceType.Name, cacheModel);
+                                    // Two files in one class folder share the interface name; the
+                                    // newest one is cached.
+                                    string name = cacheModel.InterfaceType.Name;
+                                    if (!dict.ContainsKey(name) || dict[name].LastUpdate < cacheModel.LastUpdate)
+                                        dict[name] = cacheModel;
                                 }
 
                                 sr.Close();
