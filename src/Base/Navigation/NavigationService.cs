@@ -12,10 +12,9 @@ namespace BrideTia.WP7.Toolkit.Base.Navigation
         /// constructed.
         /// </summary>
         private PhoneApplicationFrame _mainFrame;
-        // Events
+
         public event NavigatingCancelEventHandler Navigating;
 
-        // Methods
         public void NavigateTo(Uri pageUri)
         {
             if (EnsureMainFrame())
