@@ -19,8 +19,7 @@ namespace BrideTia.WP7.Toolkit
         {
             if (!Regex.IsMatch(url.ToString(), "(https|http)+(://)"))
             {
-                var formated = new Uri("http://" + url.ToString(), UriKind.RelativeOrAbsolute);
-                return formated;
+                return new Uri("http://" + url.ToString(), UriKind.RelativeOrAbsolute);
             }
 
             return url;

@@ -106,7 +106,6 @@ namespace BrideTia.WP7.Toolkit.Persist
             where TModel : TInterface, new()
             where TInterface : IIcBase
         {
-            bool success = true;
             // IsSaving is cleared in the finally block, so it drops back to false even when
             // loading or caching throws.
             IsSaving = true;
@@ -127,7 +126,7 @@ namespace BrideTia.WP7.Toolkit.Persist
                 // Only memory and app state are updated here; nothing reaches storage until
                 // PersistObject or PersistAll.
                 AddOrUpdateCacheList<TModel, TInterface>(combine, fileName, cacheOnly);
-                return success;
+                return true;
             }
             catch (Exception)
             { throw; }
@@ -163,15 +162,13 @@ namespace BrideTia.WP7.Toolkit.Persist
         {
             try
             {
-                bool deleted = false;
                 // Loads from storage too, so a list not yet loaded into memory or app state keeps
                 // its saved items.
                 var objList = LoadObjectList<TModel, TInterface>(fileName, false);
                 // Remove uses the object's equality, so unless the model overrides Equals only the
                 // same instance as the loaded one is removed.
                 objList.Remove(obj);
-                deleted = AddObjectList<TModel, TInterface>(objList, false, fileName, false);
-                return deleted;
+                return AddObjectList<TModel, TInterface>(objList, false, fileName, false);
             }
             catch (Exception)
             { throw; }
@@ -222,7 +219,6 @@ namespace BrideTia.WP7.Toolkit.Persist
             bool updated = false;
             IsSaving = true;
 
-            string className = typeof(TInterface).Name;
             bool cacheObjectIsSet = IsObjectCached<TInterface>();
 
             try
@@ -284,7 +280,7 @@ namespace BrideTia.WP7.Toolkit.Persist
 
                     // Entries marked CacheOnly are skipped, so they live only in memory and app
                     // state.
-                    var collection = new List<IcSmartPersistCacheModel>(CachedObjects.Values.Where(i => !i.CacheOnly).ToList());
+                    var collection = CachedObjects.Values.Where(i => !i.CacheOnly).ToList();
                     foreach (var c in collection)
                     {
                         Type[] classArgs = new Type[] { c.ClassType, c.InterfaceType };
@@ -388,8 +384,7 @@ namespace BrideTia.WP7.Toolkit.Persist
         private string GetAppStateKey<TInterface>()
         {
             Type type = typeof(TInterface);
-            string classKey = Settings.AppStatePrefix + type.Name;
-            return classKey;
+            return Settings.AppStatePrefix + type.Name;
         }
 
         // Load object(isolated storage or app state) into list and pushes object into app state
@@ -409,8 +404,7 @@ namespace BrideTia.WP7.Toolkit.Persist
                 // found wins even if it is empty.
                 if (cacheObjectExists)
                 {
-                    var cachedObjects = GetObjectListCached<TModel, TInterface>();
-                    objList = cachedObjects;
+                    objList = GetObjectListCached<TModel, TInterface>();
                 }
                 else if (appStateExists) // if app state has been set, get object from state
                 {
@@ -529,8 +523,7 @@ namespace BrideTia.WP7.Toolkit.Persist
 
             if (IsObjectCached<TInterface>())
             {
-                var cacheObject = CachedObjects[className];
-                cacheModel = cacheObject;
+                cacheModel = CachedObjects[className];
             }
 
             return cacheModel;
