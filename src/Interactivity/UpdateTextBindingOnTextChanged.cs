@@ -17,7 +17,7 @@ namespace BrideTia.WP7.Toolkit.Interactivity
 
         #endregion
 
-        #region Overriden
+        #region Overridden
 
         protected override void OnAttached()
         {

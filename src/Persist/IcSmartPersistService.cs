@@ -180,7 +180,7 @@ namespace BrideTia.WP7.Toolkit.Persist
             {
                 var state = PhoneApplicationService.Current.State;
                 string appStateKey = GetAppStateKey<TInterface>();
-                bool apppStateKeyExists = state.ContainsKey(appStateKey);
+                bool appStateKeyExists = state.ContainsKey(appStateKey);
 
                 // Memory and app state are cleared before the file so a later load cannot bring
                 // back the deleted list from either.
@@ -190,7 +190,7 @@ namespace BrideTia.WP7.Toolkit.Persist
                     CachedObjects.Remove(className);
                 }
 
-                if (apppStateKeyExists)
+                if (appStateKeyExists)
                 {
                     state.Remove(appStateKey);
                 }
@@ -585,8 +585,8 @@ namespace BrideTia.WP7.Toolkit.Persist
                     var directories = isf.GetDirectoryNames(Settings.AppStatePrefix + "*").ToList();
                     foreach (var directory in directories)
                     {
-                        string fullPath = Path.Combine(directory, "*.*");
-                        var files = isf.GetFileNames(fullPath).ToList();
+                        string searchPattern = Path.Combine(directory, "*.*");
+                        var files = isf.GetFileNames(searchPattern).ToList();
                         foreach (var file in files)
                         {
                             using (var isfs = new IsolatedStorageFileStream(Path.Combine(directory, file), FileMode.OpenOrCreate, isf))
